@@ -50,7 +50,7 @@ namespace KactusDiscovery
 
         public override XmlObjectSerializer CreateSerializer(Type type, string name, string ns, IList<Type> knownTypes)
         {
-            return base.CreateSerializer(type, name, ns, tipos.Concat(knownTypes ?? new Type[0]).ToList());
+            return base.CreateSerializer(type, name, ns, tipos.Concat(knownTypes).ToList());
         }
     }
 }

@@ -9,7 +9,8 @@ using KGnFlutlBD;
 using Xunit;
 
 /// <summary>
-/// The stand-in application server, opened in-process on a free loopback port.
+/// The stand-in application server, opened in-process on a free loopback port. Each test has its
+/// own, because Mono's net.tcp listener can stop accepting after a session that faulted.
 /// </summary>
 public class Servidor : IDisposable
 {
@@ -27,34 +28,31 @@ public class Servidor : IDisposable
 
     public void Reiniciar()
     {
-        Host.Abort();
+        Host.Close();
         Host = ServidorStub.Abrir(Puerto);
     }
 
     public void Dispose()
     {
-        Host.Abort();
+        Host.Close();
     }
 }
 
-public class KGnFlutlTests : IClassFixture<Servidor>, IDisposable
+public class KGnFlutlTests : IDisposable
 {
-    private readonly Servidor servidor;
+    private readonly Servidor servidor = new Servidor();
     private readonly KGnFlutl kgn = new KGnFlutl();
     private object ownerData;
 
-    public KGnFlutlTests(Servidor servidor)
+    public KGnFlutlTests()
     {
-        this.servidor = servidor;
         kgn.Set_Appserver("localhost", servidor.Puerto.ToString());
     }
 
-    /// <summary>
-    /// Closes this test's session, so the stand-in's session limit is never reached.
-    /// </summary>
     public void Dispose()
     {
         kgn.Dispose();
+        servidor.Dispose();
     }
 
     private int Login(string usuario, out object datos, out string error)
@@ -202,19 +200,14 @@ public class KGnFlutlTests : IClassFixture<Servidor>, IDisposable
     [Fact]
     public void ProgramLoginSinServidorDevuelveCeroConElError()
     {
-        servidor.Host.Abort();
-        try
-        {
-            object datos;
-            string error;
-            Assert.Equal(0, Login("ana", out datos, out error));
-            Assert.Equal(0, datos);
-            Assert.False(string.IsNullOrEmpty(error));
-        }
-        finally
-        {
-            servidor.Host = ServidorStub.Abrir(servidor.Puerto);
-        }
+        // Mono opens the session at the first call; a session never opened would race the close.
+        Login();
+        servidor.Host.Close();
+        object datos;
+        string error;
+        Assert.Equal(0, Login("ana", out datos, out error));
+        Assert.Equal(0, datos);
+        Assert.False(string.IsNullOrEmpty(error));
     }
 
     [Fact]

@@ -4,14 +4,16 @@ using System.Collections.Generic;
 using System.Linq;
 using System.ServiceModel;
 using System.Threading;
+using KactusDiscovery;
 using KGnFlutlBD.ServiceReference;
 
 namespace AppServer
 {
     /// <summary>
-    /// IncludeExceptionDetailInFaults because Mono sends a FaultException's own message only with it.
+    /// IncludeExceptionDetailInFaults because Mono sends a FaultException's own message only with it;
+    /// no synchronization context, so calls never wait on the thread that opened the host.
     /// </summary>
-    [ServiceBehavior(InstanceContextMode = InstanceContextMode.PerSession, IncludeExceptionDetailInFaults = true)]
+    [ServiceBehavior(InstanceContextMode = InstanceContextMode.PerSession, IncludeExceptionDetailInFaults = true, UseSynchronizationContext = false)]
     public class ServidorStub : IKGnFlutlWCF
     {
         /// <summary>
@@ -28,8 +30,7 @@ namespace AppServer
         public static ServiceHost Abrir(int puerto)
         {
             ServiceHost host = new ServiceHost(typeof(ServidorStub));
-            host.AddServiceEndpoint(typeof(IKGnFlutlWCF), new NetTcpBinding(), "net.tcp://localhost:" + puerto + "/");
-            KactusDiscovery.ServiceKnownTypesBehavior.Aplicar(host.Description.Endpoints[0].Contract);
+            ServiceKnownTypesBehavior.Aplicar(host.AddServiceEndpoint(typeof(IKGnFlutlWCF), new NetTcpBinding(), "net.tcp://localhost:" + puerto + "/").Contract);
             host.Open();
             return host;
         }
