@@ -9,50 +9,36 @@ using KGnFlutlBD;
 using Xunit;
 
 /// <summary>
-/// The stand-in application server, opened in-process on a free loopback port. Each test has its
-/// own, because Mono's net.tcp listener can stop accepting after a session that faulted.
+/// Each test calls through its own stand-in application server, opened in-process on a free
+/// loopback port, because Mono's net.tcp listener can stop accepting after a session that faulted.
 /// </summary>
-public class Servidor : IDisposable
-{
-    public readonly int Puerto;
-    public ServiceHost Host;
-
-    public Servidor()
-    {
-        TcpListener oyente = new TcpListener(IPAddress.Loopback, 0);
-        oyente.Start();
-        Puerto = ((IPEndPoint)oyente.LocalEndpoint).Port;
-        oyente.Stop();
-        Host = ServidorStub.Abrir(Puerto);
-    }
-
-    public void Reiniciar()
-    {
-        Host.Close();
-        Host = ServidorStub.Abrir(Puerto);
-    }
-
-    public void Dispose()
-    {
-        Host.Close();
-    }
-}
-
 public class KGnFlutlTests : IDisposable
 {
-    private readonly Servidor servidor = new Servidor();
+    private readonly int puerto;
+    private ServiceHost host;
     private readonly KGnFlutl kgn = new KGnFlutl();
     private object ownerData;
 
     public KGnFlutlTests()
     {
-        kgn.Set_Appserver("localhost", servidor.Puerto.ToString());
+        TcpListener oyente = new TcpListener(IPAddress.Loopback, 0);
+        oyente.Start();
+        puerto = ((IPEndPoint)oyente.LocalEndpoint).Port;
+        oyente.Stop();
+        host = ServidorStub.Abrir(puerto);
+        kgn.Set_Appserver("localhost", puerto.ToString());
     }
 
     public void Dispose()
     {
         kgn.Dispose();
-        servidor.Dispose();
+        host.Close();
+    }
+
+    private void ReiniciarServidor()
+    {
+        host.Close();
+        host = ServidorStub.Abrir(puerto);
     }
 
     private int Login(string usuario, out object datos, out string error)
@@ -189,10 +175,10 @@ public class KGnFlutlTests : IDisposable
         Login();
         int errores;
         kgn.AS_ApplyUpdates("reconexion", new object[] { "a" }, -1, out errores, ref ownerData);
-        servidor.Reiniciar();
+        ReiniciarServidor();
         int recsOut;
         Assert.Equal(new object[] { "a" }, Registros("reconexion", -1, out recsOut));
-        servidor.Reiniciar();
+        ReiniciarServidor();
         object parametros = new object[] { 1 };
         Assert.Throws<COMException>(() => kgn.AS_Execute("reconexion", "DELETE", ref parametros, ref ownerData));
     }
@@ -202,7 +188,7 @@ public class KGnFlutlTests : IDisposable
     {
         // Mono opens the session at the first call; a session never opened would race the close.
         Login();
-        servidor.Host.Close();
+        host.Close();
         object datos;
         string error;
         Assert.Equal(0, Login("ana", out datos, out error));
