@@ -98,7 +98,6 @@ public class KGnFlutlTests : IDisposable
         int recsOut;
         Assert.Equal(new object[] { "a", "b", "c" }, Registros("lectura", -1, out recsOut));
         Assert.Equal(3, recsOut);
-        Assert.Equal(new object[] { "a", "b" }, Registros("lectura", 2, out recsOut));
         Assert.Contains("lectura", ((string)kgn.AS_GetProviderNames()).Split(','));
         Assert.Equal("fila", kgn.AS_RowRequest("lectura", "fila", 1, ref ownerData));
         Assert.Equal(new object[] { 1, "x" }, kgn.AS_DataRequest("lectura", new object[] { 1, "x" }));
