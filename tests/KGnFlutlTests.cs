@@ -208,9 +208,8 @@ public class KGnFlutlTests : IDisposable
     {
         Assert.Contains("Sesion no iniciada", Assert.Throws<COMException>(() => kgn.GenerarRMT(new object[] { 1 })).Message);
         Login();
-        object parametros = DBNull.Value;
         int recsOut;
-        Assert.Contains("Proveedor desconocido: nadie", Assert.Throws<COMException>(() => kgn.AS_GetRecords("nadie", -1, out recsOut, 0, "", ref parametros, ref ownerData)).Message);
+        Assert.Contains("Proveedor desconocido: nadie", Assert.Throws<COMException>(() => Registros("nadie", -1, out recsOut)).Message);
     }
 
     [Fact]
