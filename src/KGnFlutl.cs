@@ -55,13 +55,14 @@ namespace KGnFlutlBD
             }
         }
         /// <summary>
-        /// Keeps both values so a reconnect can rebuild the channel. It replaces com without
-        /// closing the previous channel.
+        /// Keeps both values so a reconnect can rebuild the channel. It releases the previous
+        /// channel as Dispose does before it replaces com.
         /// </summary>
         public void Set_Appserver(string valueA, string valueB)
         {
             g_valueA = valueA;
             g_valueB = valueB;
+            Dispose();
             com = new ServiceWrapper<IKGnFlutlWCF>(valueA, valueB).Channel;
         }
 
@@ -537,8 +538,8 @@ namespace KGnFlutlBD
 
 
         /// <summary>
-        /// A faulted WCF channel throws on Close, so it must be aborted. Only the current channel
-        /// is released.
+        /// A faulted WCF channel throws on Close, so it must be aborted. Earlier channels were
+        /// already released by Set_Appserver.
         /// </summary>
         public void Dispose()
         {

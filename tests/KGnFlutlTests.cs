@@ -1,6 +1,8 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Net;
+using System.Net.NetworkInformation;
 using System.Net.Sockets;
 using System.Runtime.InteropServices;
 using System.ServiceModel;
@@ -199,7 +201,11 @@ public class KGnFlutlTests : IDisposable
     public void DisposeCierraElCanal()
     {
         Login();
+        kgn.Set_Appserver("localhost", puerto.ToString());
+        Login();
         kgn.Dispose();
+        // Set_Appserver released the first channel, Dispose the second: no connection stays open.
+        Assert.Equal(0, IPGlobalProperties.GetIPGlobalProperties().GetActiveTcpConnections().Count(conexion => conexion.RemoteEndPoint.Port == puerto && conexion.State == TcpState.Established));
         Assert.Throws<COMException>(() => kgn.BuscarFechaServidor());
     }
 
