@@ -15,7 +15,7 @@ namespace KGnFlutlBD
        /// Must be called before any other member. It sets the endpoint values that later reconnects
        /// reuse.
        /// </summary>
-       void Set_Appserver(string valueA, string valueB);
+       void Set_Appserver(string host, string port);
        /// <summary>
        /// A result of 1 is treated as failure by the reconnect path.
        /// </summary>

@@ -28,8 +28,8 @@ namespace KGnFlutlBD
         private object g_data_in;
         private object g_data_out;
         private string g_Txterror;
-        private string g_valueA;
-        private string g_valueB;
+        private string g_host;
+        private string g_port;
         /// <summary>
         /// Text appended to timeout and communication errors in place of the transport message.
         /// </summary>
@@ -46,7 +46,7 @@ namespace KGnFlutlBD
         /// </summary>
         private void InicializaServer()
         {
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_host, g_port);
             // ProgramLogin stores g_data_in again, so the replayed payload stays the same
             // reference.
             if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
@@ -58,12 +58,12 @@ namespace KGnFlutlBD
         /// Keeps both values so a reconnect can rebuild the channel. It releases the previous
         /// channel as Dispose does before it replaces com.
         /// </summary>
-        public void Set_Appserver(string valueA, string valueB)
+        public void Set_Appserver(string host, string port)
         {
-            g_valueA = valueA;
-            g_valueB = valueB;
+            g_host = host;
+            g_port = port;
             Dispose();
-            com = new ServiceWrapper<IKGnFlutlWCF>(valueA, valueB).Channel;
+            com = new ServiceWrapper<IKGnFlutlWCF>(host, port).Channel;
         }
 
         private void OnChannelFaulted(object sender, EventArgs e)

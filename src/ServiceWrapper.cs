@@ -8,16 +8,15 @@ using System.ServiceModel.Description;
 namespace KactusDiscovery
 {
     /// <summary>
-    /// Builds the session channel to the application server: valueA is its host name and valueB
-    /// its port, reached at net.tcp://valueA:valueB/.
+    /// Builds the session channel to the application server at net.tcp://host:port/.
     /// </summary>
     public class ServiceWrapper<T>
     {
         private readonly ChannelFactory<T> factory;
 
-        public ServiceWrapper(string valueA, string valueB)
+        public ServiceWrapper(string host, string port)
         {
-            factory = new ChannelFactory<T>(new NetTcpBinding(), new EndpointAddress("net.tcp://" + valueA + ":" + valueB + "/"));
+            factory = new ChannelFactory<T>(new NetTcpBinding(), new EndpointAddress("net.tcp://" + host + ":" + port + "/"));
             ServiceKnownTypesBehavior.Aplicar(factory.Endpoint.Contract);
         }
 
