@@ -92,7 +92,7 @@ namespace KGnFlutlBD
             {
                 throw new COMException(ex.Message);
             }
-            catch (CommunicationException ex)
+            catch (CommunicationException)
             {
                 // The retry sends the same Delta and OwnerData. If the first call reached the
                 // server before the link dropped, the updates may be applied twice.
@@ -102,7 +102,7 @@ namespace KGnFlutlBD
                     return DBNull.Value;
                 return objeto;
             }
-            catch (TimeoutException ex)
+            catch (TimeoutException)
             {
                 InicializaServer();
                 object objeto = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
@@ -450,8 +450,7 @@ namespace KGnFlutlBD
             try
             {
                 object[] arreglo_in = (object[])pDataIN;
-                int respuesta = com.GenerarRMT(arreglo_in);
-                return respuesta;
+                return com.GenerarRMT(arreglo_in);
             }
             catch (FaultException ex)
             {
@@ -512,7 +511,7 @@ namespace KGnFlutlBD
             {
                 throw new COMException(ex.Message);
             }
-            catch (CommunicationException ex)
+            catch (CommunicationException)
             {
                 InicializaServer();
                 object[] arreglo_in = (object[])pDataIN;
@@ -521,7 +520,7 @@ namespace KGnFlutlBD
                 pDataOUT = arreglo_out;
                 return respuesta;
             }
-            catch (TimeoutException ex)
+            catch (TimeoutException)
             {
                 InicializaServer();
                 object[] arreglo_in = (object[])pDataIN;
